@@ -127,6 +127,7 @@ namespace CyveTra.IO
                         col = "";
                         foundQuote = false;
                         hasQuote = false;
+                        prev = c;                                       // the row is finished, not left on a delimiter
                         break;
                     }
                     else                                                //    otherwise, append c to col
