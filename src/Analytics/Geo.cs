@@ -12,6 +12,7 @@ namespace CyveTra.Analytics
     {
         public static string ApiKey = "";
         public static string Secret = "";
+        public static string Server = "http://api.quova.com";
 
         public static string xxx()
         {
@@ -20,7 +21,7 @@ namespace CyveTra.Analytics
             string signature = MD5GenerateHash(ApiKey + Secret + (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds);
 
             // Specify which Ip Address to look up.
-            string API = "http://api.quova.com/v1/ipinfo/4.2.2.2?apikey=" + ApiKey + "&sig=" + signature;
+            string API = Server + "/v1/ipinfo/4.2.2.2?apikey=" + ApiKey + "&sig=" + signature;
 
             // Send request.
             string result = null;
