@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using CyveTra.Analytics;
 using CyveTra.Core;
 using CyveTra.IO;
+using Microsoft.Win32;
 using Xunit;
 
 namespace CyveTra.Tests
@@ -61,8 +62,18 @@ namespace CyveTra.Tests
         public void AccountDetailsAreReadBackFromRegistry()
         {
             Account.Details = new string[] { "bob", "p@ss word" };
-            typeof(Account).GetField("_acc", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            FieldInfo acc = typeof(Account).GetField("_acc", BindingFlags.NonPublic | BindingFlags.Static);
+            acc.SetValue(null, null);
             Assert.Equal(new string[] { "bob", "p@ss word" }, Account.Details);
+
+            // The password is not kept in plain text; one stored so before is still read.
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\" + App.Vendor + "\\" + App.Name))
+            {
+                Assert.NotEqual("p@ss word", key.GetValue("password"));
+                key.SetValue("password", "plain");
+            }
+            acc.SetValue(null, null);
+            Assert.Equal(new string[] { "bob", "plain" }, Account.Details);
         }
 
         [Fact]
@@ -132,6 +143,7 @@ namespace CyveTra.Tests
         public void UrlEncodeKeepsSafeCharsAndEscapesOthers()
         {
             Assert.Equal("a-b_c.d,(e)+p%40ss%26x%3D1", Net.UrlEncode("a-b_c.d,(e) p@ss&x=1"));
+            Assert.Equal("z%C3%A9%F0%9F%94%91", Net.UrlEncode("z\u00E9\U0001F511"));
         }
 
         [Fact]

@@ -40,6 +40,7 @@ namespace CyveTra.Tests
                 path = tmp.FilePath;
                 Assert.True(File.Exists(path));
                 Assert.EndsWith(".txt", path);
+                tmp.Dispose();
             }
             Assert.False(File.Exists(path));
         }
@@ -70,6 +71,8 @@ namespace CyveTra.Tests
                 Assert.Equal(row, rows[0]);
                 Assert.Equal(new string[] { "1", "", "3" }, rows[1]);
             }
+            // A final newline ends the last row and starts no other.
+            Assert.Equal(new string[][] { new string[] { "x", "" } }, Txt.ParseCSV("x,\n"));
         }
     }
 }

@@ -28,9 +28,9 @@ namespace CyveTra.Analytics
             try
             {
                 HttpWebRequest wr = WebRequest.Create(API) as HttpWebRequest;
-                HttpWebResponse hr = wr.GetResponse() as HttpWebResponse;
-                StreamReader sr = new StreamReader(hr.GetResponseStream());
-                result = sr.ReadToEnd();
+                using (HttpWebResponse hr = wr.GetResponse() as HttpWebResponse)
+                using (StreamReader sr = new StreamReader(hr.GetResponseStream()))
+                    result = sr.ReadToEnd();
             }
             catch (Exception)
             {

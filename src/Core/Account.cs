@@ -1,6 +1,8 @@
 using System;
 
 using System.ComponentModel;
+using System.Security.Cryptography;
+using System.Text;
 using Microsoft.Win32;
 
 namespace CyveTra.Core
@@ -25,9 +27,10 @@ namespace CyveTra.Core
                 {
                     RegistryKey appKey = Registry.CurrentUser.CreateSubKey("Software\\" + App.Vendor + "\\" + App.Name, RegistryKeyPermissionCheck.ReadWriteSubTree);
                     string username = appKey.GetValue("username", "").ToString();
-                    string password = appKey.GetValue("password", "").ToString();
+                    // The password is kept encrypted for the user; a plain one from before is read as it is.
+                    object password = appKey.GetValue("password", "");
                     appKey.Close();
-                    _acc = new string[] { username, password };
+                    _acc = new string[] { username, password is byte[] ? Encoding.UTF8.GetString(ProtectedData.Unprotect((byte[])password, null, DataProtectionScope.CurrentUser)) : password.ToString() };
                 }
                 return _acc;
             }
@@ -36,7 +39,7 @@ namespace CyveTra.Core
                 _acc = value;
                 RegistryKey appKey = Registry.CurrentUser.CreateSubKey("Software\\" + App.Vendor + "\\" + App.Name, RegistryKeyPermissionCheck.ReadWriteSubTree);
                 appKey.SetValue("username", _acc[0], RegistryValueKind.String);
-                appKey.SetValue("password", _acc[1], RegistryValueKind.String);
+                appKey.SetValue("password", ProtectedData.Protect(Encoding.UTF8.GetBytes(_acc[1]), null, DataProtectionScope.CurrentUser), RegistryValueKind.Binary);
                 appKey.Close();
             }
         }

@@ -95,7 +95,7 @@ namespace CyveTra.Core
 
         public static void OnUpdateCompleted()
         {
-            UpdateCompletedHandler.Invoke();
+            UpdateCompletedHandler?.Invoke();
         }
 
     }

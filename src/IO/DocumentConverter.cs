@@ -34,30 +34,37 @@ namespace CyveTra.IO
         private static void DocToX(string src, string dest, Microsoft.Office.Interop.Word.WdSaveFormat f)
         {
             var app = new Microsoft.Office.Interop.Word.Application();
-            Microsoft.Office.Interop.Word._Document doc;
+            Microsoft.Office.Interop.Word._Document doc = null;
 
-            // Open original file and save as new format
-            object ofn = src;
-            object oTrue = true;
-            object nullobj = System.Reflection.Missing.Value;
-            doc = app.Documents.Open(
-                ref ofn,
-                ref nullobj, ref oTrue, ref nullobj, ref nullobj, ref nullobj,
-                ref nullobj, ref nullobj, ref nullobj, ref nullobj, ref nullobj,
-                ref oTrue, ref nullobj, ref nullobj, ref nullobj, ref nullobj);
-            doc.Activate();
-            object OutputFileName = dest;
-            object fileFormat = f;
-            object missing = Type.Missing;
-            doc.SaveAs(ref OutputFileName, ref fileFormat, ref missing, ref missing, ref missing, ref missing, ref missing,
-                ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing);
-
-            // Close the Word document, but leave the Word application open.
-            // doc has to be cast to type _Document so that it will find the
-            // correct Close method.                
-            object saveChanges = false;
-            object oMissing = System.Reflection.Missing.Value;
-            ((Microsoft.Office.Interop.Word._Document)doc).Close(ref saveChanges, ref oMissing, ref oMissing);
+            try
+            {
+                // Open original file and save as new format
+                object ofn = src;
+                object oTrue = true;
+                object nullobj = System.Reflection.Missing.Value;
+                doc = app.Documents.Open(
+                    ref ofn,
+                    ref nullobj, ref oTrue, ref nullobj, ref nullobj, ref nullobj,
+                    ref nullobj, ref nullobj, ref nullobj, ref nullobj, ref nullobj,
+                    ref oTrue, ref nullobj, ref nullobj, ref nullobj, ref nullobj);
+                doc.Activate();
+                object OutputFileName = dest;
+                object fileFormat = f;
+                object missing = Type.Missing;
+                doc.SaveAs(ref OutputFileName, ref fileFormat, ref missing, ref missing, ref missing, ref missing, ref missing,
+                    ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing);
+            }
+            finally
+            {
+                // Close the Word document, also after an error, then quit the Word application.
+                // doc and app have to be cast to type _Document and _Application so that
+                // they will find the correct Close and Quit methods.
+                object saveChanges = false;
+                object oMissing = System.Reflection.Missing.Value;
+                if (doc != null)
+                    ((Microsoft.Office.Interop.Word._Document)doc).Close(ref saveChanges, ref oMissing, ref oMissing);
+                ((Microsoft.Office.Interop.Word._Application)app).Quit(ref saveChanges, ref oMissing, ref oMissing);
+            }
         }
 
         public static void DocToDocx(string src, string dest)
@@ -117,64 +124,69 @@ namespace CyveTra.IO
             // readonly access to file
             XpsDocument xpsDoc = new XpsDocument(src, FileAccess.Read);
             
-            // get the fixed document sequence
-            FixedDocumentSequence fds = xpsDoc.GetFixedDocumentSequence();
-            DocumentPaginator paginator = fds.DocumentPaginator;
-            int pageCount = paginator.PageCount;
-
-            for (int i = 0; i < pageCount; i++)
+            try
             {
-                // get the target page
-                DocumentPage page = paginator.GetPage(i);
+                // get the fixed document sequence
+                FixedDocumentSequence fds = xpsDoc.GetFixedDocumentSequence();
+                DocumentPaginator paginator = fds.DocumentPaginator;
+                int pageCount = paginator.PageCount;
 
-                // get the visual of the page
-                Visual pageVisual = page.Visual;
-                
-                // convert the visual to bitmapsource
-                FrameworkElement element = (FrameworkElement)pageVisual;
-                RenderTargetBitmap rtb = new RenderTargetBitmap((int)element.ActualWidth, (int)element.ActualHeight, 96, 96, PixelFormats.Default);
-                rtb.Render(element);
-
-                // encode as selected
-                BitmapEncoder encoder=null;
-                if (ext == "png")
-                    encoder = new PngBitmapEncoder();
-                else if (ext == "tiff")
-                    encoder = new TiffBitmapEncoder();
-                else if (ext == "bmp")
-                    encoder = new BmpBitmapEncoder();
-                else if (ext == "jpeg")
-                    encoder = new JpegBitmapEncoder();
-                else if (ext == "gif")
-                    encoder = new GifBitmapEncoder();
-
-                if (encoder == null)
-                    return;
-                
-                encoder.Frames.Add(BitmapFrame.Create(rtb));
-
-                if (pageCount > 1)
+                for (int i = 0; i < pageCount; i++)
                 {
-                    String newDest = Path.Combine(Path.GetDirectoryName(dest), Path.GetFileNameWithoutExtension(dest) + "_Page_" + (i + 1).ToString() + "." + ext);
-                    using (Stream stream = File.Create(newDest))
-                    {
-                        encoder.Save(stream);
-                        stream.Close();
-                    }
-                }
-                else
-                {
-                    using (Stream stream = File.Create(dest))
-                    {
-                        encoder.Save(stream);
-                        stream.Close();
-                    }
-                }
+                    // get the target page
+                    DocumentPage page = paginator.GetPage(i);
 
+                    // get the visual of the page
+                    Visual pageVisual = page.Visual;
+                
+                    // convert the visual to bitmapsource
+                    FrameworkElement element = (FrameworkElement)pageVisual;
+                    RenderTargetBitmap rtb = new RenderTargetBitmap((int)element.ActualWidth, (int)element.ActualHeight, 96, 96, PixelFormats.Default);
+                    rtb.Render(element);
+
+                    // encode as selected
+                    BitmapEncoder encoder=null;
+                    if (ext == "png")
+                        encoder = new PngBitmapEncoder();
+                    else if (ext == "tiff")
+                        encoder = new TiffBitmapEncoder();
+                    else if (ext == "bmp")
+                        encoder = new BmpBitmapEncoder();
+                    else if (ext == "jpeg")
+                        encoder = new JpegBitmapEncoder();
+                    else if (ext == "gif")
+                        encoder = new GifBitmapEncoder();
+
+                    if (encoder == null)
+                        return;
+                
+                    encoder.Frames.Add(BitmapFrame.Create(rtb));
+
+                    if (pageCount > 1)
+                    {
+                        String newDest = Path.Combine(Path.GetDirectoryName(dest), Path.GetFileNameWithoutExtension(dest) + "_Page_" + (i + 1).ToString() + "." + ext);
+                        using (Stream stream = File.Create(newDest))
+                        {
+                            encoder.Save(stream);
+                            stream.Close();
+                        }
+                    }
+                    else
+                    {
+                        using (Stream stream = File.Create(dest))
+                        {
+                            encoder.Save(stream);
+                            stream.Close();
+                        }
+                    }
+
+                }
             }
-
-            xpsDoc.Close();
-                       
+            finally
+            {
+                // closed also when a page fails or the format is unknown
+                xpsDoc.Close();
+            }
         }
 
         public static void XpsToPng(string src, string dest) { XpsToX(src, dest, "png"); }
@@ -211,7 +223,7 @@ namespace CyveTra.IO
             }
 
             pdfdoc.Close();
-
+            app.Exit();
         }
 
         public static void PdfToJpeg(String src, String dest) { PdfToX(src, dest, "jpeg"); }
@@ -282,6 +294,11 @@ namespace CyveTra.IO
 
                 // Save bitmap in PNG format
                 stack.Save(fn, System.Drawing.Imaging.ImageFormat.Png);
+
+                // Release the stacked and resampled bitmaps
+                stack.Dispose();
+                foreach (Bitmap page in pages)
+                    page.Dispose();
             }
         }
 

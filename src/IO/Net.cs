@@ -1,6 +1,7 @@
 using System;
 
 using System.Net;
+using System.Text;
 
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
@@ -17,7 +18,8 @@ namespace CyveTra.IO
 
             for (int i = 0; i < url.Length; i++)
             {
-                string u = url.Substring(i, 1);
+                // A surrogate pair is one character, taken whole.
+                string u = char.IsSurrogatePair(url, i) ? url.Substring(i++, 2) : url.Substring(i, 1);
                 if (u == " ")
                 {
                     res += "+";
@@ -28,8 +30,9 @@ namespace CyveTra.IO
                 }
                 else
                 {
-                    int ub = u[0];
-                    res +=  "%" + ub.ToString("X2");
+                    // Each UTF-8 byte of the character is escaped.
+                    foreach (byte ub in Encoding.UTF8.GetBytes(u))
+                        res +=  "%" + ub.ToString("X2");
                 }
             }
             return res;

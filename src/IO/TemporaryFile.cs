@@ -50,7 +50,8 @@ namespace CyveTra.IO
         /// </summary>
         private void Delete()
         {
-            File.Delete(FilePath);
+            if (FilePath != null)
+                File.Delete(FilePath);
             FilePath = null;
         }
     }

@@ -72,7 +72,7 @@ namespace CyveTra.IO
         {
             ArrayList rows = new ArrayList();
             int index = -1;
-            while (index < data.Length)
+            while (index < data.Length - 1)                             // a final newline starts no row
             {
                 ArrayList cols = new ArrayList();                       // the columns for this row
                 string col = "";                                        // the column currently being read

@@ -92,6 +92,7 @@ namespace CyveTra.Windows
             get
             {
                 APPBARDATA abd = new APPBARDATA();
+                abd.cbSize = Marshal.SizeOf(abd);
                 uint taskbarState = SHAppBarMessage((int)ABMsg.ABM_GETTASKBARPOS, ref abd);
 
                 switch ((ABEdge)abd.uEdge)
@@ -115,6 +116,7 @@ namespace CyveTra.Windows
             get
             {
                 APPBARDATA abd = new APPBARDATA();
+                abd.cbSize = Marshal.SizeOf(abd);
                 uint taskbarState = SHAppBarMessage((int)ABMsg.ABM_GETSTATE, ref abd);
 
                 // ABM_GETSTATE returns a state value, and auto-hide is set both alone (1) and
@@ -142,6 +144,7 @@ namespace CyveTra.Windows
             get
             {
                 APPBARDATA abd = new APPBARDATA();
+                abd.cbSize = Marshal.SizeOf(abd);
                 uint taskbarState = SHAppBarMessage((int)ABMsg.ABM_GETTASKBARPOS, ref abd);
 
                 switch ((ABEdge)abd.uEdge)
@@ -149,7 +152,7 @@ namespace CyveTra.Windows
                     case ABEdge.ABE_BOTTOM:
                         return abd.rc.bottom - abd.rc.top;
                     case ABEdge.ABE_TOP:
-                        return abd.rc.bottom;
+                        return abd.rc.bottom - abd.rc.top;
                     case ABEdge.ABE_LEFT:
                         return abd.rc.right - abd.rc.left;
                     case ABEdge.ABE_RIGHT:
@@ -167,6 +170,7 @@ namespace CyveTra.Windows
             get
             {
                 APPBARDATA abd = new APPBARDATA();
+                abd.cbSize = Marshal.SizeOf(abd);
                 uint taskbarState = SHAppBarMessage((int)ABMsg.ABM_GETTASKBARPOS, ref abd);
 
                 TaskBarPosition hr;

@@ -12,6 +12,12 @@ namespace Acrobat
         public void Hide()
         {
         }
+
+        // No Acrobat process runs behind it, so Exit has nothing to end.
+        public bool Exit()
+        {
+            return true;
+        }
     }
 
     public class AcroPDDoc

@@ -15,9 +15,19 @@ namespace Microsoft.Office.Interop.Word
         wdFormatXPS = 18
     }
 
-    public class Application
+    public interface _Application
+    {
+        void Quit(ref object saveChanges, ref object originalFormat, ref object routeDocument);
+    }
+
+    // No Word process runs behind it, so Quit has nothing to end.
+    public class Application : _Application
     {
         public Documents Documents = new Documents();
+
+        public void Quit(ref object saveChanges, ref object originalFormat, ref object routeDocument)
+        {
+        }
     }
 
     public class Documents

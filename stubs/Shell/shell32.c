@@ -2,7 +2,7 @@
  * The bar is described by the environment variable SHELL32_TASKBAR as
  * "<uEdge> <left> <top> <right> <bottom> <state>", numbers as the shell gives them
  * (uEdge: 0 left, 1 top, 2 right, 3 bottom; state: 0 manual, 1 auto-hide, 2 always on top, 3 both).
- * Unset, it changes nothing and returns 0.
+ * Unset, or with a cbSize other than sizeof(APPBARDATA), it changes nothing and returns 0.
  * Build: gcc -shared -fPIC -o libSHELL32.so shell32.c */
 #include <stdint.h>
 #include <stdio.h>
@@ -31,7 +31,7 @@ unsigned int SHAppBarMessage(int dwMessage, APPBARDATA *pData)
     int edge, left, top, right, bottom;
     unsigned int state;
 
-    if (bar == NULL || sscanf(bar, "%d %d %d %d %d %u", &edge, &left, &top, &right, &bottom, &state) != 6)
+    if (bar == NULL || pData->cbSize != sizeof(APPBARDATA) || sscanf(bar, "%d %d %d %d %d %u", &edge, &left, &top, &right, &bottom, &state) != 6)
         return 0;
     if (dwMessage == ABM_GETSTATE)
         return state;
