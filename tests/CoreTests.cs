@@ -152,10 +152,10 @@ namespace CyveTra.Tests
             Geo.Server = url;
             Geo.ApiKey = "key";
             Geo.Secret = "shh";
-            Assert.Equal("4.2.2.0,4.2.2.255,US,Broomfield", Geo.xxx());
+            Assert.Equal("4.2.2.0,4.2.2.255,US,Broomfield", Geo.IpInfo());
 
             Geo.Secret = "wrong";
-            Assert.Null(Geo.xxx());
+            Assert.Null(Geo.IpInfo());
         }
     }
 }

@@ -14,20 +14,20 @@ namespace CyveTra.Analytics
         public static string Secret = "";
         public static string Server = "http://api.quova.com";
 
-        public static string xxx()
+        public static string IpInfo()
         {
 
             // Generate the request signature.
             string signature = MD5GenerateHash(ApiKey + Secret + (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds);
 
             // Specify which Ip Address to look up.
-            string API = Server + "/v1/ipinfo/4.2.2.2?apikey=" + ApiKey + "&sig=" + signature;
+            string url = Server + "/v1/ipinfo/4.2.2.2?apikey=" + ApiKey + "&sig=" + signature;
 
             // Send request.
             string result = null;
             try
             {
-                HttpWebRequest wr = WebRequest.Create(API) as HttpWebRequest;
+                HttpWebRequest wr = WebRequest.Create(url) as HttpWebRequest;
                 using (HttpWebResponse hr = wr.GetResponse() as HttpWebResponse)
                 using (StreamReader sr = new StreamReader(hr.GetResponseStream()))
                     result = sr.ReadToEnd();
