@@ -93,7 +93,7 @@ namespace CyveTra.Windows
             {
                 APPBARDATA abd = new APPBARDATA();
                 abd.cbSize = Marshal.SizeOf(abd);
-                uint taskbarState = SHAppBarMessage((int)ABMsg.ABM_GETTASKBARPOS, ref abd);
+                SHAppBarMessage((int)ABMsg.ABM_GETTASKBARPOS, ref abd);
 
                 switch ((ABEdge)abd.uEdge)
                 {
@@ -145,7 +145,7 @@ namespace CyveTra.Windows
             {
                 APPBARDATA abd = new APPBARDATA();
                 abd.cbSize = Marshal.SizeOf(abd);
-                uint taskbarState = SHAppBarMessage((int)ABMsg.ABM_GETTASKBARPOS, ref abd);
+                SHAppBarMessage((int)ABMsg.ABM_GETTASKBARPOS, ref abd);
 
                 switch ((ABEdge)abd.uEdge)
                 {
@@ -171,15 +171,15 @@ namespace CyveTra.Windows
             {
                 APPBARDATA abd = new APPBARDATA();
                 abd.cbSize = Marshal.SizeOf(abd);
-                uint taskbarState = SHAppBarMessage((int)ABMsg.ABM_GETTASKBARPOS, ref abd);
+                SHAppBarMessage((int)ABMsg.ABM_GETTASKBARPOS, ref abd);
 
-                TaskBarPosition hr;
-                hr.Bottom = abd.rc.bottom;
-                hr.Left = abd.rc.left;
-                hr.Top = abd.rc.top;
-                hr.Right = abd.rc.right;
+                TaskBarPosition position;
+                position.Bottom = abd.rc.bottom;
+                position.Left = abd.rc.left;
+                position.Top = abd.rc.top;
+                position.Right = abd.rc.right;
 
-                return hr;
+                return position;
             }
         }
 
