@@ -57,12 +57,11 @@ namespace CyveTra.IO
             finally
             {
                 // Close the Word document, also after an error, then quit the Word application.
-                // doc and app have to be cast to type _Document and _Application so that
-                // they will find the correct Close and Quit methods.
+                // app has to be cast to type _Application so that it will find the correct Quit method.
                 object saveChanges = false;
                 object oMissing = System.Reflection.Missing.Value;
                 if (doc != null)
-                    ((Microsoft.Office.Interop.Word._Document)doc).Close(ref saveChanges, ref oMissing, ref oMissing);
+                    doc.Close(ref saveChanges, ref oMissing, ref oMissing);
                 ((Microsoft.Office.Interop.Word._Application)app).Quit(ref saveChanges, ref oMissing, ref oMissing);
             }
         }
@@ -249,7 +248,7 @@ namespace CyveTra.IO
             while (System.IO.File.Exists( (currentFn = baseName +  "_Page_" + number.ToString() + ext) ) )
             {
                 System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(currentFn);
-                double factor = (double)bitmap.Height / (double)bitmap.Width;
+                double factor = (double)bitmap.Height / bitmap.Width;
 
                 // Setup fix variables for resizing
                 int fixedWidth = 1800;

@@ -11,7 +11,7 @@ namespace CyveTra.IO
     {
         public static string FileSize(long Size, int precision=1)
         {
-                  double bsize = (double)Size;
+                  double bsize = Size;
       double next;
       int i = 0;
       string[] sizes = { "bytes", "KB", "MB", "GB", "TB", "PB", "EB", "ZB", "YB" };
